@@ -1,0 +1,21 @@
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace LibraryFlex.Helpers.Http
+{
+    public interface IHttpConnect
+    {
+        ConfigHttpConnect ConfigHttpConnect { get; set; }
+        Task<T> ConnectFlexWsAsync<T>(string page, string function, object data = null);
+        /// <summary>
+        /// The parameter is named funcao in HttpConnect; the value is the path segment before
+        /// "/JSON/".
+        /// </summary>
+        Task<T> ConnectWsAsync<T>(string page, object data = null);
+        Task<T> HttpRequestAsync<T>(System.Uri uri, StringContent content);
+        void HttpStatusError(HttpStatusCode statusCode);
+        StringContent PrepareContent(string function, string url, object data = null);
+        Task<int> ValidarSessionAsync(string session);
+    }
+}
