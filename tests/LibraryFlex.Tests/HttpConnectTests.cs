@@ -64,11 +64,19 @@ namespace LibraryFlex.Tests
         {
             var session = (string)(await Login("segredo"))["session"];
             var log = new StringWriter();
+            var output = Console.Out;
             Console.SetOut(log);
 
             Connect.Session = session;
-            Assert.Equal(1, await Connect.ValidarSessionAsync(session));
-            Assert.Equal(0, await Connect.ValidarSessionAsync("nunca-emitida"));
+            try
+            {
+                Assert.Equal(1, await Connect.ValidarSessionAsync(session));
+                Assert.Equal(0, await Connect.ValidarSessionAsync("nunca-emitida"));
+            }
+            finally
+            {
+                Console.SetOut(output);
+            }
 
             Assert.Contains($"POST /login.wso/CallWebService/JSON/ Bearer {session} cliente-teste", log.ToString());
         }
