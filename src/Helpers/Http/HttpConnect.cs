@@ -92,7 +92,7 @@ namespace LibraryFlex.Helpers.Http
 
             request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
-            var respose = await Http.SendAsync(request);
+            await Http.SendAsync(request);
 
             // The response that is checked and read is the one from this POST with the prepared
             // body.
@@ -135,7 +135,7 @@ namespace LibraryFlex.Helpers.Http
 
             request.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
-            var respose = await Http.SendAsync(request);
+            await Http.SendAsync(request);
 
             HttpResponseMessage response = await Http.PostAsync(uri, content);
 
