@@ -156,13 +156,11 @@ namespace LibraryFlex.Helpers.Http
         }
 
         /// <summary>
-        /// The url parameter is the cliente value. parametros holds data serialized as a JSON
-        /// string nested inside the envelope, not as an object.
+        /// parametros holds data serialized as a JSON string nested inside the envelope, not as an
+        /// object.
         /// </summary>
-        public StringContent PrepareContent(string function, string url, object data = null)
+        public StringContent PrepareContent(string function, string cliente, object data = null)
         {
-            var cliente = url;
-
             var content = new StringContent(new JObject
             {
                 {"sJson", new JObject {

@@ -15,7 +15,7 @@ namespace LibraryFlex.Helpers.Http
         Task<T> ConnectWsAsync<T>(string page, object data = null);
         Task<T> HttpRequestAsync<T>(System.Uri uri, StringContent content);
         void HttpStatusError(HttpStatusCode statusCode);
-        StringContent PrepareContent(string function, string url, object data = null);
+        StringContent PrepareContent(string function, string cliente, object data = null);
         Task<int> ValidarSessionAsync(string session);
     }
 }
