@@ -9,10 +9,9 @@ namespace LibraryFlex.Helpers.Http
         ConfigHttpConnect ConfigHttpConnect { get; set; }
         Task<T> ConnectFlexWsAsync<T>(string page, string function, object data = null);
         /// <summary>
-        /// The parameter is named funcao in HttpConnect; the value is the path segment before
-        /// "/JSON/".
+        /// funcao is the path segment before "/JSON/".
         /// </summary>
-        Task<T> ConnectWsAsync<T>(string page, object data = null);
+        Task<T> ConnectWsAsync<T>(string funcao, object data = null);
         Task<T> HttpRequestAsync<T>(System.Uri uri, StringContent content);
         void HttpStatusError(HttpStatusCode statusCode);
         StringContent PrepareContent(string function, string cliente, object data = null);
